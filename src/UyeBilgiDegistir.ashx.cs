@@ -1,0 +1,205 @@
+using System;
+using System.Web;
+using System.Data.SqlClient;
+using System.Data;
+
+namespace WebService2
+{
+    /// <summary>
+    /// Summary description for UyeBilgiDegistir
+    /// </summary>
+    public class UyeBilgiDegistir : IHttpHandler
+    {
+
+        public void ProcessRequest(HttpContext context)
+        {
+            string SICILNO = context.Request.QueryString["UYENO"];
+            string Adres = context.Request.QueryString["ADRES"];
+            string TEL1 = context.Request.QueryString["TELEFON"];
+            string WEB = context.Request.QueryString["WEB"];
+            string EMAIL = context.Request.QueryString["EMAIL"];
+
+
+            string sqlSorguADRES = "";
+            string sqlSorguTEL1 = "";
+            string sqlSorguWEB = "";
+            string sqlSorguEMAIL = "";
+            string strWHERE = "";
+            if (!string.IsNullOrEmpty(SICILNO))
+            {
+                strWHERE = " SICILNO=@SICILNO   ";
+            }
+            else { strWHERE = ""; }
+
+
+            if (strWHERE != "")
+            {
+                SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;User Id=<db-user>;Password=<db-password>;");
+
+
+                if (!string.IsNullOrEmpty(Adres))
+                {
+
+                    sqlSorguADRES = " UPDATE  UYESICIL set ADRES1=@ADRES ";
+                    sqlSorguADRES = sqlSorguADRES + " where ";
+                    sqlSorguADRES = sqlSorguADRES + strWHERE;
+
+                }
+
+                if (!string.IsNullOrEmpty(TEL1))
+                {
+
+                    sqlSorguTEL1 = " UPDATE  UYESICIL set TEL1=@TEL1 ";
+                    sqlSorguTEL1 = sqlSorguTEL1 + " where ";
+                    sqlSorguTEL1 = sqlSorguTEL1 + strWHERE;
+
+                }
+
+
+
+                if (!string.IsNullOrEmpty(WEB))
+                {
+
+                    sqlSorguWEB = " UPDATE  UYESICIL set WEB=@WEB ";
+                    sqlSorguWEB = sqlSorguWEB + " where ";
+                    sqlSorguWEB = sqlSorguWEB + strWHERE;
+
+                }
+
+
+
+                if (!string.IsNullOrEmpty(EMAIL))
+                {
+
+                    sqlSorguEMAIL = " UPDATE  UYESICIL set EMAIL=@EMAIL ";
+                    sqlSorguEMAIL = sqlSorguEMAIL + " where ";
+                    sqlSorguEMAIL = sqlSorguEMAIL + strWHERE;
+
+                }
+
+
+
+                DataTable dt = new DataTable();
+
+                dt.Columns.Add("Durum");
+
+                DataRow dr;
+                dr = dt.NewRow(); ;
+                try
+                {
+
+                    try
+                    {
+                        SqlDataAdapter da = new SqlDataAdapter(sqlSorguADRES, con5);
+                        da.SelectCommand.Parameters.AddWithValue("@ADRES", Adres);
+                        da.SelectCommand.Parameters.AddWithValue("@SICILNO", SICILNO);
+                        DataSet ds = new DataSet();
+                        da.Fill(ds);
+
+
+                        dr["Durum"] = "Başarıyla Değiştirildi.";
+
+                    }
+                    catch (Exception ex)
+                    {
+                        dr["Durum"] = "Bilgilerinizi Kontrol ediniz.";
+                    }
+
+
+
+                    try
+                    {
+                        SqlDataAdapter da7 = new SqlDataAdapter(sqlSorguTEL1, con5);
+                        da7.SelectCommand.Parameters.AddWithValue("@TEL1", TEL1);
+                        da7.SelectCommand.Parameters.AddWithValue("@SICILNO", SICILNO);
+                        DataSet ds7 = new DataSet();
+                        da7.Fill(ds7);
+
+
+                        dr["Durum"] = "Başarıyla Değiştirildi.";
+
+                    }
+                    catch (Exception ex)
+                    {
+                        dr["Durum"] = "Bilgilerinizi Kontrol ediniz.";
+                    }
+
+                    try
+                    {
+                        SqlDataAdapter da2 = new SqlDataAdapter(sqlSorguWEB, con5);
+                        da2.SelectCommand.Parameters.AddWithValue("@WEB", WEB);
+                        da2.SelectCommand.Parameters.AddWithValue("@SICILNO", SICILNO);
+                        DataSet ds2 = new DataSet();
+                        da2.Fill(ds2);
+
+
+                        dr["Durum"] = "Başarıyla Değiştirildi.";
+
+                    }
+                    catch (Exception ex)
+                    {
+                        dr["Durum"] = "Bilgilerinizi Kontrol ediniz.";
+                    }
+                    try
+                    {
+                        SqlDataAdapter da3 = new SqlDataAdapter(sqlSorguEMAIL, con5);
+                        da3.SelectCommand.Parameters.AddWithValue("@EMAIL", EMAIL);
+                        da3.SelectCommand.Parameters.AddWithValue("@SICILNO", SICILNO);
+                        DataSet ds3 = new DataSet();
+                        da3.Fill(ds3);
+
+
+                        dr["Durum"] = "Başarıyla Değiştirildi.";
+
+                    }
+                    catch (Exception ex)
+                    {
+                        dr["Durum"] = "Bilgilerinizi Kontrol ediniz.";
+                    }
+
+
+                    dt.Rows.Add(dr);
+
+                }
+                catch (Exception ex)
+                {
+                    dr["Durum"] = ex.Message;
+                    dt.Rows.Add(dr);
+                    context.Response.StatusCode = 400;
+                }
+
+                DataTable dtReturn = dt;
+
+                dtReturn.TableName = "Durum";
+                context.Response.Write(Genel.DataTableToJSon("0", dtReturn, "Durum"));
+            }
+            else
+            {
+
+                DataTable dt = new DataTable();
+                dt.Columns.Add("Durum");
+
+                DataRow dr;
+                dr = dt.NewRow();
+                dr["Durum"] = "Sorgu Boş";
+
+                dt.Rows.Add(dr);
+                DataTable dtReturn = dt;
+                dtReturn.TableName = "Durum";
+
+                context.Response.Write(Genel.DataTableToJSon("0", dtReturn, "Durum"));
+                context.Response.StatusCode = 400;
+
+            }
+
+        }
+
+        public bool IsReusable
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}
