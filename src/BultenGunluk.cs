@@ -70,7 +70,7 @@ namespace WebService2
             if (Convert.ToInt32(startDate.Split('-')[0]) > 2020)
             {
 
-                String connectionString = "Data Source=192.168.0.250\\SQL2014;Initial Catalog=TelvenorBBS;User Id=telvenor;Password=YOUR_PASSWORD;";
+                String connectionString = "Data Source=" + WebService2.Properties.Settings.Default.BbsServerIP + ";Initial Catalog=TelvenorBBS;User Id=telvenor;Password=YOUR_PASSWORD;";
                 string sql = "SELECT * FROM R_Bulten where TescilTarihi BETWEEN @BasTarih and @BitTarih";
 
                 using (SqlConnection connection = new SqlConnection(connectionString))

@@ -93,7 +93,7 @@ namespace WebService2
                 else
                 {
 
-                    string bbsNewdbCnnStr = "Data Source=192.168.0.250\\SQL2014;Initial Catalog=TelvenorBBS;User Id=<db-user>;Password=<db-password>;";
+                    string bbsNewdbCnnStr = "Data Source=" + Properties.Settings.Default.BbsServerIP + ";Initial Catalog=TelvenorBBS;User Id=<db-user>;Password=<db-password>;";
                     string bbsSQL;
 
 

@@ -30,5 +30,14 @@ namespace WebService2.Properties {
                 return ((string)(this["DataBase"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("192.168.0.250\\SQL2014")]
+        public string BbsServerIP {
+            get {
+                return ((string)(this["BbsServerIP"]));
+            }
+        }
     }
 }
