@@ -1,0 +1,1 @@
+-- sample rows for the tests (T-SQL, loaded through the SQL Server stand-in)
