@@ -52,6 +52,8 @@ CREATE TABLE public.tsql_objects (schema text, name text, kind text, params text
 CREATE TABLE public.tsql_names (schema text, name text, spelling text, PRIMARY KEY (schema, name));
 CREATE OPERATOR public.+ (LEFTARG = text, RIGHTARG = text, FUNCTION = textcat);
 CREATE FUNCTION public.getdate() RETURNS timestamp AS 'SELECT LOCALTIMESTAMP(3)' LANGUAGE sql;
+CREATE FUNCTION public.month(timestamp) RETURNS int AS 'SELECT extract(month FROM $1)::int' LANGUAGE sql;
+CREATE FUNCTION public.year(timestamp) RETURNS int AS 'SELECT extract(year FROM $1)::int' LANGUAGE sql;
 CREATE FUNCTION public.round(float8, int) RETURNS float8 AS 'SELECT round($1::numeric, $2)::float8' LANGUAGE sql IMMUTABLE;
 CREATE FUNCTION public.tsql_datetime(text, int) RETURNS timestamp AS $$
   SELECT CASE $2 WHEN 102 THEN to_timestamp($1, 'YYYY.MM.DD HH24:MI:SS')::timestamp
@@ -216,8 +218,24 @@ class Session : IDisposable
     /// <summary>Keeps how a definition spells its names, for columns that a statement does not name itself.</summary>
     void Spellings(string sql)
     {
-        var names = Tokens(sql).Where(t => Regex.IsMatch(t, @"^[A-Za-z_]\w*$")).Distinct().ToArray();
-        Exec("INSERT INTO public.tsql_names SELECT $1, lower(n), n FROM unnest($2::text[]) n ON CONFLICT DO NOTHING", schema, names);
+        Exec("INSERT INTO public.tsql_names SELECT $1, lower(n), n FROM unnest($2::text[]) n ON CONFLICT DO NOTHING", schema, Spelling(sql).Values.ToArray());
+    }
+
+    /// <summary>How a statement spells each name: as its alias (after AS) where it has one, else as first written.</summary>
+    static Dictionary<string, string> Spelling(string sql)
+    {
+        var spelling = new Dictionary<string, string>();
+        var aliases = new Dictionary<string, string>();
+        var t = Tokens(sql);
+        string last = "";
+        foreach (var s in t)
+        {
+            if (!Regex.IsMatch(s, @"^[A-Za-z_]\w*$")) { if (!string.IsNullOrWhiteSpace(s)) last = s; continue; }
+            (last.ToLowerInvariant() == "as" ? aliases : spelling).TryAdd(s.ToLowerInvariant(), s);
+            last = s;
+        }
+        foreach (var a in aliases) spelling[a.Key] = a.Value;
+        return spelling;
     }
 
     /// <summary>Puts the body of each table-valued function called in sql in place of the call.</summary>
@@ -315,9 +333,7 @@ class Session : IDisposable
         string limit = null;
         string sql = Translate(t, 0, t.Count, table, ref limit);
         if (limit != null) sql = sql.TrimEnd().TrimEnd(';') + "\nLIMIT " + limit;
-        var spelling = new Dictionary<string, string>();
-        foreach (var s in Tokens(tsql))
-            if (Regex.IsMatch(s, @"^[A-Za-z_]\w*$")) spelling.TryAdd(s.ToLowerInvariant(), s);
+        var spelling = Spelling(tsql);
         var results = new List<Result>();
         try
         {
