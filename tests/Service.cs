@@ -25,6 +25,15 @@ public class Service
         return ((int)r.StatusCode, r.Content.ReadAsStringAsync().Result);
     }
 
+    /// <summary>What PostgreSQL, behind the SQL Server stand-in, holds: the first column of the first row of a query.</summary>
+    public static string Stored(string query)
+    {
+        var psql = Process.Start(new ProcessStartInfo("psql", new[] { "-h", "127.0.0.1", "-p", "15432", "-U", "postgres", "-d", "tsql", "-tAc", query }) { RedirectStandardOutput = true });
+        string output = psql.StandardOutput.ReadToEnd().Trim();
+        psql.WaitForExit();
+        return output;
+    }
+
     /// <summary>The rows of a handler's JSON answer { "Name": [ {..}, .. ] }, as column/value maps.</summary>
     public static List<Dictionary<string, string>> Rows(string body)
     {
