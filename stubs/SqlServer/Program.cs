@@ -85,8 +85,7 @@ class Session : IDisposable
     static readonly Regex Param = new Regex(@"@(\w+)\s+(\w+(?:\s*\(\s*\w+\s*(?:,\s*\d+\s*)?\))?)");
     static readonly Dictionary<string, string> Types = new Dictionary<string, string>
     {
-        ["nvarchar"] = "varchar", ["nchar"] = "char", ["ntext"] = "text", ["datetime"] = "timestamp",
-        ["smalldatetime"] = "timestamp", ["bit"] = "boolean", ["tinyint"] = "smallint", ["money"] = "numeric",
+        ["nvarchar"] = "varchar", ["datetime"] = "timestamp", ["bit"] = "boolean",
     };
     const RegexOptions Opt = RegexOptions.IgnoreCase | RegexOptions.Singleline;
 
@@ -580,15 +579,6 @@ static class Tds
                 data = r.ReadBytes(len);
             }
             return type == 0xE7 || type == 0xEF ? Encoding.Unicode.GetString(data) : Encoding.Latin1.GetString(data);
-        }
-        if (type == 0x26 || type == 0x6D || type == 0x68)
-        {
-            r.ReadByte();
-            var b = r.ReadBytes(r.ReadByte());
-            if (b.Length == 0) return null;
-            if (type == 0x68) return b[0] != 0 ? "1" : "0";
-            if (type == 0x6D) return (b.Length == 4 ? BitConverter.ToSingle(b) : BitConverter.ToDouble(b)).ToString(System.Globalization.CultureInfo.InvariantCulture);
-            return b.Length switch { 1 => b[0].ToString(), 2 => BitConverter.ToInt16(b).ToString(), 4 => BitConverter.ToInt32(b).ToString(), _ => BitConverter.ToInt64(b).ToString() };
         }
         throw new SqlError(8016, $"The incoming RPC has a parameter of type 0x{type:X2} that this stand-in does not read.");
     }
