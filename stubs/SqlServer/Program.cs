@@ -127,7 +127,7 @@ class Session : IDisposable
         return t;
     }
 
-    static string Quote(string v) => v == null ? "NULL" : "'" + v.Replace("'", "''") + "'";
+    public static string Quote(string v) => v == null ? "NULL" : "'" + v.Replace("'", "''") + "'";
 
     /// <summary>Puts a value in place of each @name that value() knows.</summary>
     static string Bind(string sql, Func<string, string> value)
@@ -552,7 +552,7 @@ static class Tds
         Results(w, () =>
         {
             if (proc.ToLowerInvariant() != "sp_executesql")
-                return session.Call(proc, pars.ToDictionary(p => p.Item1, p => p.Item2 == null ? "NULL" : "'" + p.Item2.Replace("'", "''") + "'"));
+                return session.Call(proc, pars.ToDictionary(p => p.Item1, p => Session.Quote(p.Item2)));
             return session.Run(pars[0].Item2, pars.Skip(2).ToDictionary(p => p.Item1, p => p.Item2));
         }, true);
     }
