@@ -107,10 +107,16 @@ class Session : IDisposable
         Exec($"CREATE SCHEMA IF NOT EXISTS {schema}; SET search_path = {schema}, public");
     }
 
+    NpgsqlCommand Command(string sql, params object[] args)
+    {
+        var cmd = new NpgsqlCommand(sql, pg);
+        foreach (var a in args) cmd.Parameters.Add(new NpgsqlParameter { Value = a });
+        return cmd;
+    }
+
     int Exec(string sql, params object[] args)
     {
-        using var cmd = new NpgsqlCommand(sql, pg);
-        foreach (var a in args) cmd.Parameters.Add(new NpgsqlParameter { Value = a });
+        using var cmd = Command(sql, args);
         return cmd.ExecuteNonQuery();
     }
 
@@ -175,9 +181,7 @@ class Session : IDisposable
     /// <summary>Calls a procedure with value expressions for its parameters.</summary>
     public List<Result> Call(string name, Dictionary<string, string> values)
     {
-        using var cmd = new NpgsqlCommand("SELECT params, body FROM public.tsql_objects WHERE schema = $1 AND name = $2 AND kind = 'P'", pg);
-        cmd.Parameters.Add(new NpgsqlParameter { Value = schema });
-        cmd.Parameters.Add(new NpgsqlParameter { Value = name.ToLowerInvariant() });
+        using var cmd = Command("SELECT params, body FROM public.tsql_objects WHERE schema = $1 AND name = $2 AND kind = 'P'", schema, name.ToLowerInvariant());
         string decls, body;
         using (var r = cmd.ExecuteReader())
         {
@@ -203,10 +207,8 @@ class Session : IDisposable
             if (!m.Success) throw new SqlError(102, $"Incorrect syntax near '{name}'.");
             (decls, body) = (m.Groups[1].Value, m.Groups[2].Value);
         }
-        using (var cmd = new NpgsqlCommand("SELECT 1 FROM public.tsql_objects WHERE schema = $1 AND name = $2 UNION SELECT 1 FROM pg_class c JOIN pg_namespace n ON n.oid = c.relnamespace WHERE n.nspname = $1 AND c.relname = $2", pg))
+        using (var cmd = Command("SELECT 1 FROM public.tsql_objects WHERE schema = $1 AND name = $2 UNION SELECT 1 FROM pg_class c JOIN pg_namespace n ON n.oid = c.relnamespace WHERE n.nspname = $1 AND c.relname = $2", schema, name.ToLowerInvariant()))
         {
-            cmd.Parameters.Add(new NpgsqlParameter { Value = schema });
-            cmd.Parameters.Add(new NpgsqlParameter { Value = name.ToLowerInvariant() });
             if (cmd.ExecuteScalar() != null) throw new SqlError(2714, $"There is already an object named '{name}' in the database.");
         }
         Exec("INSERT INTO public.tsql_objects VALUES ($1, $2, $3, $4, $5)", schema, name.ToLowerInvariant(), kind.ToString(), decls, body);
@@ -241,9 +243,8 @@ class Session : IDisposable
     string Expand(string sql)
     {
         var functions = new Dictionary<string, (string, string)>();
-        using (var cmd = new NpgsqlCommand("SELECT name, params, body FROM public.tsql_objects WHERE schema = $1 AND kind = 'F'", pg))
+        using (var cmd = Command("SELECT name, params, body FROM public.tsql_objects WHERE schema = $1 AND kind = 'F'", schema))
         {
-            cmd.Parameters.Add(new NpgsqlParameter { Value = schema });
             using var r = cmd.ExecuteReader();
             while (r.Read()) functions[r.GetString(0)] = (r.GetString(1), r.GetString(2));
         }
@@ -336,7 +337,7 @@ class Session : IDisposable
         var results = new List<Result>();
         try
         {
-            using var cmd = new NpgsqlCommand(sql, pg);
+            using var cmd = Command(sql);
             using (var r = cmd.ExecuteReader())
             {
                 do
@@ -370,9 +371,7 @@ class Session : IDisposable
             for (int i = 0; i < res.Names.Length; i++)
             {
                 if (spelling.TryGetValue(res.Names[i], out var s)) { res.Names[i] = s; continue; }
-                using var cmd = new NpgsqlCommand("SELECT spelling FROM public.tsql_names WHERE schema = $1 AND name = $2", pg);
-                cmd.Parameters.Add(new NpgsqlParameter { Value = schema });
-                cmd.Parameters.Add(new NpgsqlParameter { Value = res.Names[i] });
+                using var cmd = Command("SELECT spelling FROM public.tsql_names WHERE schema = $1 AND name = $2", schema, res.Names[i]);
                 res.Names[i] = cmd.ExecuteScalar() as string ?? res.Names[i];
             }
         return results;
