@@ -14,6 +14,13 @@ public class BultenTests
             new[] { wheat["ANAGRUP_ENG"], wheat["ALTGRUP_ISP"], wheat["MAL_ENG"], wheat["MAL_ISP"], wheat["MINFIYAT"], wheat["MAXFIYAT"], wheat["ORTFIYAT"], wheat["MIKTAR"], wheat["TUTAR"], wheat["SATIS"], wheat["MUAMELE"] });
     }
 
+    [Fact]
+    public void BultenAylikCountsTheLastDayOfDecember()
+    {
+        var barley = Rows("BultenAylik.ashx?AY=12&YIL=2025").Single();
+        Assert.Equal(new[] { "201", "500", "9" }, new[] { barley["MALKOD"], barley["MIKTAR"], barley["ORTFIYAT"] });
+    }
+
     [Theory]
     [InlineData("BultenAylik.ashx?AY=4&YIL=2026")]
     [InlineData("BultenAnlik.ashx?Tarih=17.05.2026")]

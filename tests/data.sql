@@ -38,16 +38,18 @@ INSERT INTO MALALTGRUP_2012 (KOD, USTKOD, GRUPADI, GRUPADI_ENG, GRUPADI_ISP) VAL
 INSERT INTO MALTANIM_2012 (KOD, USTKOD, MALADI, MALADI_ENG, MALADI_ISP, ESASBRM, YARDBRM) VALUES
   (101, 10, 'Ekmeklik Buğday', 'Bread Wheat', 'Trigo Panificable', 'KG', 'TON'), (201, 20, 'Arpa', 'Barley', 'Cebada', 'KG', 'TON');
 INSERT INTO SATIS_2005 (KOD, KISAD) VALUES (1, 'SERBEST'), (2, 'NUMUNE');
--- declarations: two on 18.05.2026, two in June 2019, one today (member 1003)
+-- declarations: two on 18.05.2026, two in June 2019, one on the last day of 2025, one today (member 1003)
 INSERT INTO BEYANNAME_2005 (YIL, SUBE, TESCILNO, TARIH, SICILNO) VALUES (2026, 1, 1, '18.05.2026', 1001), (2026, 1, 2, '18.05.2026', 1002),
-  (2019, 1, 1, '15.06.2019', 1001), (2019, 1, 2, '17.06.2019', 1002), (2026, 1, 3, CONVERT(DATETIME, CONVERT(varchar(10), GETDATE(), 103), 103), 1003);
+  (2019, 1, 1, '15.06.2019', 1001), (2019, 1, 2, '17.06.2019', 1002), (2025, 1, 1, '31.12.2025', 1002),
+  (2026, 1, 3, CONVERT(DATETIME, CONVERT(varchar(10), GETDATE(), 103), 103), 1003);
 INSERT INTO BEYALT_2005 (YIL, SUBE, TESCILNO, SIRA, TFIYAT) VALUES (2026, 1, 1, 1, 10000), (2026, 1, 1, 2, 4000), (2026, 1, 2, 1, 36000),
-  (2019, 1, 1, 1, 18000), (2019, 1, 2, 1, 7000), (2026, 1, 3, 1, 7700);
+  (2019, 1, 1, 1, 18000), (2019, 1, 2, 1, 7000), (2025, 1, 1, 1, 4500), (2026, 1, 3, 1, 7700);
 INSERT INTO STOK_2005 (YIL, SUBE, TESCILNO, SIRA, MALADI, SATIS, FIYAT, MINFI, MAXFI, ISLFIY, GIRDI, CIKTI, IMIKTAR, ISLADET, CESIT, PROTEIN) VALUES
   (2026, 1, 1, 1, 101, 1, 10, 0, 0, 0, 0, 1000, 1000, 1, 'Bezostaja', 12.5),
   (2026, 1, 1, 2, 201, 1, 8, 0, 0, 0, 0, 500, 500, 1, 'Tokak', 10),
   (2026, 1, 2, 1, 101, 1, 12, 0, 0, 0, 0, 3000, 3000, 2, 'Bezostaja', 12.5),
   (2019, 1, 1, 1, 101, 1, 9, 0, 0, 0, 0, 2000, 2000, 1, 'Bezostaja', 11),
   (2019, 1, 2, 1, 201, 2, 7, 0, 0, 0, 0, 1000, 1000, 1, 'Tokak', 10),
+  (2025, 1, 1, 1, 201, 1, 9, 0, 0, 0, 0, 500, 500, 1, 'Tokak', 10),
   (2026, 1, 3, 1, 101, 1, 11, 0, 0, 0, 300, 400, 700, 1, 'Bezostaja', 12);
 GO
