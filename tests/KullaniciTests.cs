@@ -50,14 +50,14 @@ public class KullaniciTests
     public void TahakkukAidatIsleMarksTheDuePaidAndLogsIt()
     {
         Assert.Equal("", Service.Get("TahakkukAidatIsle.ashx?TUR=UYE&KOD=yanlis&UYENO=1002&TAHAKKUKNO=3&ODEMETUTARI=120&GECIKMETUTARI=0&REFNO=X").Body);
-        var (status, body) = Service.Get("TahakkukAidatIsle.ashx?TUR=UYE&KOD=%3Caccess-code%3E&UYENO=1002&TAHAKKUKNO=3&ODEMETUTARI=120&GECIKMETUTARI=0&REFNO=POS42");
+        var (status, body) = Service.Get("TahakkukAidatIsle.ashx?TUR=UYE&KOD=%3Caccess-code%3E&UYENO=1002&TAHAKKUKNO=3&ODEMETUTARI=120&REFNO=POS42");
         Assert.Equal((200, "Başarıyla oluşturuldu."), (status, Service.Rows(body)[0]["Durum"]));
 
         var due = Service.Rows(Service.Get("TahakkukSorgula.ashx?UYENO=1002").Body).Single();
         Assert.Equal("1", due["OD"]);
         Assert.StartsWith(DateTime.Now.ToString("d.MM.yyyy"), due["ODEMETARIH"]);
         Assert.Equal("POS42", Service.Stored("SELECT refno FROM borsa.tahakkuk_2005 WHERE tahakkukno = 3"));
-        Assert.Equal("1002|120|POS42", Service.Stored("SELECT string_agg(sicilno || '|' || tahakkuktutar || '|' || fisno, ',') FROM borsa.tahakkuk_log WHERE tahakkukno = 3 AND aciklama = 'POS ODEME'"));
+        Assert.Equal("1002|120|0|POS42", Service.Stored("SELECT string_agg(sicilno || '|' || tahakkuktutar || '|' || gecikme || '|' || fisno, ',') FROM borsa.tahakkuk_log WHERE tahakkukno = 3 AND aciklama = 'POS ODEME'"));
 
         Assert.Equal("Sorgu Boş", Service.Rows(Service.Get("TahakkukAidatIsle.ashx").Body)[0]["Durum"]);
     }

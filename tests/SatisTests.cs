@@ -23,6 +23,16 @@ public class SatisTests
             new[] { row["MAL"], row["MALADI"], row["KILO"], row["Protein"], row["ALTKOD"], row["USTKOD"], row["FIYAT"], row["USTGRUPAD"], row["ALTGRUPADI"], row["CESIT"] });
     }
 
+    [Theory]
+    [InlineData("SatisVerileriTarihli.ashx")]
+    [InlineData("UrunCesitSatisTarihli.ashx")]
+    public void ASalesQueryWithoutDatesFindsNothing(string url)
+    {
+        var (status, body) = Service.Get(url);
+        Assert.Equal(200, status);
+        Assert.Contains("Object not found", body);
+    }
+
     [Fact]
     public void TescilTarihliBefore2021ReadsTheProcedure()
     {

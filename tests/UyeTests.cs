@@ -12,6 +12,7 @@ public class UyeTests
         var names = Column("Handler1.ashx?id=Ak", "FirmaUnvani");
         Assert.Equal(10, names.Length);
         Assert.All(names, n => Assert.StartsWith("Ak ", n));
+        Assert.Equal(10, Column("Handler1.ashx?id=ak", "FirmaUnvani").Length);
         Assert.Contains("Object not found", Service.Get("Handler1.ashx?id=Zz").Body);
     }
 

@@ -317,6 +317,7 @@ class Session : IDisposable
                 else sb.Append($"CAST({Arg(1)} AS {type})");
                 i = close;
             }
+            else if (low == "like") sb.Append("ILIKE");
             else if (Types.TryGetValue(low, out var pgType)) sb.Append(pgType);
             else if (table && (low == "clustered" || low == "nonclustered" || low == "asc")) { }
             else if (table && low == "with" && n < to && t[n] == "(") Args(t, n, out i);
@@ -335,6 +336,7 @@ class Session : IDisposable
         if (limit != null) sql = sql.TrimEnd().TrimEnd(';') + "\nLIMIT " + limit;
         var spelling = Spelling(tsql);
         var results = new List<Result>();
+    retry:
         try
         {
             using var cmd = Command(sql);
@@ -365,6 +367,14 @@ class Session : IDisposable
         {
             var m = Regex.Match(tsql, @"CREATE\s+\w+\s+(?:\[?\w+\]?\s*\.\s*)*\[?(\w+)\]?", RegexOptions.IgnoreCase);
             throw new SqlError(2714, $"There is already an object named '{m.Groups[1].Value}' in the database.");
+        }
+        catch (PostgresException e) when ((e.SqlState == "22P02" || e.SqlState == "22007") && e.MessageText.EndsWith(": \"\"") && e.Position > 0
+            && sql.IndexOf("''", e.Position - 1, StringComparison.Ordinal) == e.Position - 1)
+        {
+            // SQL Server converts '' to 0 where a number is expected and to 1900-01-01 where a datetime is
+            sql = sql.Remove(e.Position - 1, 2).Insert(e.Position - 1, e.SqlState == "22007" ? "'1900-01-01'" : "'0'");
+            results.Clear();
+            goto retry;
         }
         if (Regex.IsMatch(tsql, @"^\s*CREATE\s", RegexOptions.IgnoreCase)) Spellings(tsql);
         foreach (var res in results.Where(x => x.Names != null))
