@@ -15,7 +15,7 @@ namespace WebService2
         {
             String strTarih = context.Request.QueryString["tarih"];
             String strSql = "";
-            SqlConnection thisConnection = new SqlConnection("Server=.\\sql2012;Database=ABBS2013;User Id=telvenor;Password=YOUR_PASSWORD;");
+            SqlConnection thisConnection = new SqlConnection("Server=.\\sql2012;Database=ABBS2013;" + Properties.Settings.Default.BultenLogin);
             if (String.IsNullOrEmpty(strTarih))
                 strSql = "SELECT  ROW_NUMBER() OVER(ORDER BY SATIS_MAKBUZ_TARIHI,MAL_ADI) as id, SATIS_MAKBUZ_TARIHI, MAL_ADI, MAL_KODU, URUN_BAREM_ADI, MinFiyat, MaxFiyat, Round(OrtFiyat,2) as OrtFiyat" +
                          " FROM GrnPanoMalFiyatListesi " +

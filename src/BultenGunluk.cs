@@ -70,7 +70,7 @@ namespace WebService2
             if (Convert.ToInt32(startDate.Split('-')[0]) > 2020)
             {
 
-                String connectionString = "Data Source=" + WebService2.Properties.Settings.Default.BbsServerIP + ";Initial Catalog=TelvenorBBS;User Id=telvenor;Password=YOUR_PASSWORD;";
+                String connectionString = "Data Source=" + WebService2.Properties.Settings.Default.BbsServerIP + ";Initial Catalog=TelvenorBBS;" + WebService2.Properties.Settings.Default.BultenLogin;
                 string sql = "SELECT * FROM R_Bulten where TescilTarihi BETWEEN @BasTarih and @BitTarih";
 
                 using (SqlConnection connection = new SqlConnection(connectionString))
@@ -91,7 +91,7 @@ namespace WebService2
             else
             {
                 DataTable dtBulten = new DataTable();
-                using (SqlConnection connection = new SqlConnection("Server=" + WebService2.Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;User Id=sa;Password=;"))
+                using (SqlConnection connection = new SqlConnection("Server=" + WebService2.Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + WebService2.Properties.Settings.Default.SaLogin))
                 using (SqlCommand cmd = new SqlCommand("SP_Bulten", connection))
                 using (SqlDataAdapter dap = new SqlDataAdapter(cmd))
                 {

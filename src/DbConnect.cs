@@ -13,7 +13,7 @@ namespace WebService2
             SqlConnection baglanti=null;
             try
             {
-                baglanti = new SqlConnection("Data Source=" + WebService2.Properties.Settings.Default.ServerIP + "; Initial Catalog=" + WebService2.Properties.Settings.Default.DataBase + "; User Id=telvenor; Password=<password>;Application Name=JSONSERVICE");
+                baglanti = new SqlConnection("Data Source=" + WebService2.Properties.Settings.Default.ServerIP + "; Initial Catalog=" + WebService2.Properties.Settings.Default.DataBase + "; " + WebService2.Properties.Settings.Default.TelvenorLogin + "Application Name=JSONSERVICE");
 
                 baglanti.Open();
             }

@@ -35,7 +35,7 @@ namespace WebService2
         {
             string pContactName = context.Request.QueryString["id"];
 
-            string connectionString = "Server=.\\sql2012;Database=ABBS2013;User Id=telvenor;Password=<password>;"; //connection string  
+            string connectionString = "Server=.\\sql2012;Database=ABBS2013;" + Properties.Settings.Default.TelvenorLogin; //connection string  
             SqlConnection con = new SqlConnection(connectionString);
 
             SqlDataAdapter da = new SqlDataAdapter("select TOP 10 UyeSicilNo,FirmaUnvani from tblUyeUye where FirmaUnvani like @FirmaUnvani", con);

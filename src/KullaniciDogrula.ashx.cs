@@ -28,7 +28,7 @@ namespace WebService2
 
             if (strWHERE != "")
             {
-                SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;User Id=<db-user>;Password=<db-password>;");
+                SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + Properties.Settings.Default.MobilLogin);
 
                 sqlSorgu = " SELECT * FROM TblMobilBultenKullTanim  ";
                 sqlSorgu = sqlSorgu + " where ";

@@ -62,11 +62,11 @@ namespace WebService2
                 var UrunGrubu = context.Request.QueryString["MAL"] == "null" ? "" : context.Request.QueryString["MAL"];
                 if (Convert.ToInt32(baslangicTarih.Split('-')[0]) < 2021)
                 {
-                    SqlConnection SQLBultenContext_BORSA = new SqlConnection("Server=192.168.0.250/SQL2014;Database=BORSA;User Id=sa;Password=;");
+                    SqlConnection SQLBultenContext_BORSA = new SqlConnection("Server=192.168.0.250/SQL2014;Database=BORSA;" + Properties.Settings.Default.SaLogin);
 
 
                     DataTable dt = new DataTable();
-                    using (SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;User Id=sa;Password=;"))
+                    using (SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + Properties.Settings.Default.SaLogin))
                     {
                         using (SqlCommand cmd = new SqlCommand("SP_TescilTarihli", con5)) // Stored Procedure
                         {
@@ -93,7 +93,7 @@ namespace WebService2
                 else
                 {
 
-                    string bbsNewdbCnnStr = "Data Source=" + Properties.Settings.Default.BbsServerIP + ";Initial Catalog=TelvenorBBS;User Id=<db-user>;Password=<db-password>;";
+                    string bbsNewdbCnnStr = "Data Source=" + Properties.Settings.Default.BbsServerIP + ";Initial Catalog=TelvenorBBS;" + Properties.Settings.Default.MobilLogin;
                     string bbsSQL;
 
 

@@ -87,7 +87,7 @@ namespace WebService2
             {
 
                 string SQLstring;
-                SQLstring = "Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;User Id=DB_USER;Password=DB_PASSWORD;";
+                SQLstring = "Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + Properties.Settings.Default.UyeLogin;
 
                 SqlConnection Baglan = new SqlConnection(SQLstring);
 
