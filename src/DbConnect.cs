@@ -24,11 +24,12 @@ namespace WebService2
                
             return baglanti;
         }
-        public DataTable GetDataTable(string sqlKomut)
+        public DataTable GetDataTable(string sqlKomut, params SqlParameter[] parametreler)
         {
             using (SqlConnection baglanti = baglan())
             {
                 SqlDataAdapter da = new SqlDataAdapter(sqlKomut, baglanti);
+                da.SelectCommand.Parameters.AddRange(parametreler);
                 DataTable dt = new DataTable();
                 try
                 {
@@ -36,7 +37,7 @@ namespace WebService2
                 }
                 catch (SqlException sqlEx)
                 {
-                    dt = null;
+                    throw;
                 }
                 da.Dispose();
                 baglanti.Close();

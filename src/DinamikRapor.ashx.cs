@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Data;
 using System.Data.SqlClient;
@@ -44,8 +46,8 @@ namespace WebService2
 		        sorgu="-";
 
             bool flgHata = false;
-            if (kisit.Contains("delete") || kisit.Contains("truncate") || kisit.Contains("update") ||
-                    kolon.Contains("delete") || kolon.Contains("truncate") || kolon.Contains("update") ||
+            if (kisit.ToLower().Contains("delete") || kisit.ToLower().Contains("truncate") || kisit.ToLower().Contains("update") ||
+                    kolon.ToLower().Contains("delete") || kolon.ToLower().Contains("truncate") || kolon.ToLower().Contains("update") ||
                     sorgu.Contains("delete") || sorgu.Contains("truncate") || sorgu.Contains("update"))
             {
                 flgHata = true;
@@ -90,6 +92,26 @@ namespace WebService2
                    kisit = kisit.Replace("_%29_", " ) ");
                    kisit = kisit.Replace("_%27_", "'");
             }
+
+            // Değerler parametre, adlar köşeli parantez içinde sorguya girer; başka bir karakter sorguyu durdurur.
+            List<SqlParameter> parametreler = new List<SqlParameter>();
+            kisit = Regex.Replace(kisit, @"'((?:[^']|'')*)'|([^\W\d]\w*)|(<>|<=|>=|\d+(?:\.\d+)?|[=<>(),\s])|.", m =>
+            {
+                if (m.Groups[1].Success)
+                {
+                    parametreler.Add(new SqlParameter("@k" + parametreler.Count, m.Groups[1].Value.Replace("''", "'")));
+                    return "@k" + (parametreler.Count - 1);
+                }
+                if (m.Groups[2].Success)
+                    return Regex.IsMatch(m.Value, "^(and|or|not|in|like|between|is|null)$", RegexOptions.IgnoreCase) ? m.Value : "[" + m.Value + "]";
+                if (m.Groups[3].Success)
+                    return m.Value;
+                flgHata = true;
+                hata = "Hatali Sorgu Kullanımı!";
+                return m.Value;
+            });
+            if (kolon != "*")
+                kolon = "[" + string.Join("],[", kolon.Split(',').Select(k => k.Trim().Replace("]", "]]"))) + "]";
             if (flgHata == false)
             {
      
@@ -98,20 +120,20 @@ namespace WebService2
 
                         
 
-                            string Sorgu = "Select " + kolon + " From " + sorgu + " where " + kisit + "  ";
+                            string Sorgu = "Select " + kolon + " From [" + sorgu.Replace("]", "]]") + "] where " + kisit + "  ";
 
                             // SP Eski Haline geetiriyorum. (DATAPASE FORMLARI ETKİLENLEMESİN DİYE )
                             if(Sorgu.Contains("json_satisverileri_urunbazindaceviri_v2"))
                             {
-                              string[] arrayTempDil =  kisit.Split(' ');
-                              Sorgu = "EXEC dbo.SP_Json_SatisVerileri_UrunBazindaCeviri_v2 @Dil = " + arrayTempDil[0].Split('=')[1];
+                              string[] arrayTempDil =  kisit.Split('=');
+                              Sorgu = "EXEC dbo.SP_Json_SatisVerileri_UrunBazindaCeviri_v2 @Dil = " + arrayTempDil[1].Trim().Split(' ')[0];
                             }
 
 
-                            DataTable dt = connect.GetDataTable(Sorgu);
-                            DataTable dt2 = dt;
                          try
                          {
+                            DataTable dt = connect.GetDataTable(Sorgu, parametreler.ToArray());
+                            DataTable dt2 = dt;
 
                             dt2.TableName = sorgu;
                             

@@ -56,5 +56,6 @@ public class SatisTests
         var rows = Rows("DinamikRapor.ashx?SORGU=json_satisverileri_urunbazindaceviri_v2&KISIT=Dil=2");
         Assert.Equal(new[] { "Bread Wheat", "Barley" }, rows.Select(r => r["MALADI"]));
         Assert.Equal(new[] { "6700", "9", "12", "4" }, new[] { rows[0]["KILO"], rows[0]["EnAz"], rows[0]["EnCok"], rows[0]["Adet"] });
+        Assert.Equal(new[] { "Bread Wheat", "Barley" }, Rows("DinamikRapor.ashx?SORGU=json_satisverileri_urunbazindaceviri_v2&KISIT=Dil_=_2").Select(r => r["MALADI"]));
     }
 }

@@ -67,6 +67,7 @@ public class UyeTests
     [Theory]
     [InlineData("DinamikRapor.ashx?SORGU=Uyelistesi", "Sorgu Tasarımında Json_ İçermelidir.")]
     [InlineData("DinamikRapor.ashx?SORGU=Json_Uyelistesi&KISIT=1=1;delete", "Hatali Sorgu Kullanımı!")]
+    [InlineData("DinamikRapor.ashx?SORGU=Json_Uyelistesi&KISIT=FirmaUnvani_benzer__'_%25DELETE%25_'_", "Hatali Sorgu Kullanımı!")]
     [InlineData("DinamikRapor.ashx?SORGU=json_yok", "Dinamik Raporla Sorun Oluştu")]
     public void DinamikRaporRefusesBadQueries(string url, string answer)
     {
