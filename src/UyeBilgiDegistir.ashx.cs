@@ -18,6 +18,8 @@ namespace WebService2
             string TEL1 = context.Request.QueryString["TELEFON"];
             string WEB = context.Request.QueryString["WEB"];
             string EMAIL = context.Request.QueryString["EMAIL"];
+            string K_adi = context.Request.QueryString["K_ADI"];
+            string K_sifre = context.Request.QueryString["K_SIFRE"];
 
 
             string sqlSorguADRES = "";
@@ -87,7 +89,21 @@ namespace WebService2
                 dr = dt.NewRow(); ;
                 try
                 {
+                    // Üyenin bilgilerini yalnızca o üyeye bağlı mobil kullanıcı değiştirebilir.
+                    SqlDataAdapter daKull = new SqlDataAdapter(" SELECT * FROM TblMobilBultenKullTanim where LoginName=@LoginName and Sifre=@Sifre and UyeNo=@SICILNO ", con5);
+                    daKull.SelectCommand.Parameters.AddWithValue("@LoginName", K_adi ?? "");
+                    daKull.SelectCommand.Parameters.AddWithValue("@Sifre", K_sifre ?? "");
+                    daKull.SelectCommand.Parameters.AddWithValue("@SICILNO", SICILNO);
+                    DataSet dsKull = new DataSet();
+                    daKull.Fill(dsKull);
+                    if (dsKull.Tables[0].Rows.Count == 0)
+                    {
+                        sqlSorguADRES = sqlSorguTEL1 = sqlSorguWEB = sqlSorguEMAIL = "";
+                        dr["Durum"] = "Bilgilerinizi Kontrol ediniz.";
+                        context.Response.StatusCode = 401;
+                    }
 
+                    if (sqlSorguADRES != "")
                     try
                     {
                         SqlDataAdapter da = new SqlDataAdapter(sqlSorguADRES, con5);
@@ -97,7 +113,8 @@ namespace WebService2
                         da.Fill(ds);
 
 
-                        dr["Durum"] = "Başarıyla Değiştirildi.";
+                        if (dr.IsNull("Durum"))
+                            dr["Durum"] = "Başarıyla Değiştirildi.";
 
                     }
                     catch (Exception ex)
@@ -107,6 +124,7 @@ namespace WebService2
 
 
 
+                    if (sqlSorguTEL1 != "")
                     try
                     {
                         SqlDataAdapter da7 = new SqlDataAdapter(sqlSorguTEL1, con5);
@@ -116,7 +134,8 @@ namespace WebService2
                         da7.Fill(ds7);
 
 
-                        dr["Durum"] = "Başarıyla Değiştirildi.";
+                        if (dr.IsNull("Durum"))
+                            dr["Durum"] = "Başarıyla Değiştirildi.";
 
                     }
                     catch (Exception ex)
@@ -124,6 +143,7 @@ namespace WebService2
                         dr["Durum"] = "Bilgilerinizi Kontrol ediniz.";
                     }
 
+                    if (sqlSorguWEB != "")
                     try
                     {
                         SqlDataAdapter da2 = new SqlDataAdapter(sqlSorguWEB, con5);
@@ -133,13 +153,15 @@ namespace WebService2
                         da2.Fill(ds2);
 
 
-                        dr["Durum"] = "Başarıyla Değiştirildi.";
+                        if (dr.IsNull("Durum"))
+                            dr["Durum"] = "Başarıyla Değiştirildi.";
 
                     }
                     catch (Exception ex)
                     {
                         dr["Durum"] = "Bilgilerinizi Kontrol ediniz.";
                     }
+                    if (sqlSorguEMAIL != "")
                     try
                     {
                         SqlDataAdapter da3 = new SqlDataAdapter(sqlSorguEMAIL, con5);
@@ -149,7 +171,8 @@ namespace WebService2
                         da3.Fill(ds3);
 
 
-                        dr["Durum"] = "Başarıyla Değiştirildi.";
+                        if (dr.IsNull("Durum"))
+                            dr["Durum"] = "Başarıyla Değiştirildi.";
 
                     }
                     catch (Exception ex)
@@ -157,6 +180,8 @@ namespace WebService2
                         dr["Durum"] = "Bilgilerinizi Kontrol ediniz.";
                     }
 
+                    if (dr.IsNull("Durum"))
+                        dr["Durum"] = "Bilgilerinizi Kontrol ediniz.";
 
                     dt.Rows.Add(dr);
 

@@ -43,12 +43,22 @@ public class UyeTests
     [Fact]
     public void UyeBilgiDegistirChangesWhatUyeBilgileriShows()
     {
-        var (status, body) = Service.Get("UyeBilgiDegistir.ashx?UYENO=1004&ADRES=Yeni%20Yol%207&TELEFON=3249999&WEB=yeni.example&EMAIL=y%40yeni.example");
+        var (status, body) = Service.Get("UyeBilgiDegistir.ashx?UYENO=1004&ADRES=Yeni%20%22Yol%22%207&TELEFON=3249999&WEB=yeni.example&EMAIL=y%40yeni.example&K_ADI=deniz&K_SIFRE=parola");
         Assert.Equal((200, "Başarıyla Değiştirildi."), (status, Service.Rows(body)[0]["Durum"]));
         var member = Service.Rows(Service.Get("UyeBilgileri.ashx?UYENO=1004").Body).Single();
-        Assert.Equal("Yeni Yol 7 Daire 1 Merkez / Tarsus", member["ADRES"]);
+        Assert.Equal("Yeni \"Yol\" 7 Daire 1 Merkez / Tarsus", member["ADRES"]);
         Assert.Equal("3249999", member["TEL1"]);
         Assert.Equal("y@yeni.example", Service.Stored("SELECT email FROM borsa.uyesicil WHERE sicilno = 1004"));
+
+        (status, body) = Service.Get("UyeBilgiDegistir.ashx?UYENO=1004&ADRES=Son%20Yol&K_ADI=deniz&K_SIFRE=parola");
+        Assert.Equal((200, "Başarıyla Değiştirildi."), (status, Service.Rows(body)[0]["Durum"]));
+        Assert.Equal("Son Yol|3249999", Service.Stored("SELECT adres1 || '|' || tel1 FROM borsa.uyesicil WHERE sicilno = 1004"));
+
+        // only the member's own mobile user may change its details
+        (status, body) = Service.Get("UyeBilgiDegistir.ashx?UYENO=1004&ADRES=x&K_ADI=ali&K_SIFRE=gizli");
+        Assert.Equal((401, "Bilgilerinizi Kontrol ediniz."), (status, Service.Rows(body)[0]["Durum"]));
+        Assert.Equal(401, Service.Get("UyeBilgiDegistir.ashx?UYENO=1004&ADRES=x").Status);
+        Assert.Equal("Son Yol", Service.Stored("SELECT adres1 FROM borsa.uyesicil WHERE sicilno = 1004"));
 
         (status, body) = Service.Get("UyeBilgiDegistir.ashx?ADRES=x");
         Assert.Equal((400, "Sorgu Boş"), (status, Service.Rows(body)[0]["Durum"]));

@@ -28,7 +28,8 @@ INSERT INTO UYESICIL (SICILNO, UNVAN, ADRES1, ADRES2, ILCE, IL, TEL1, FAX1, GSM1
    'AKTIF', 'Tüccar', 0, NULL, 0, 0, '1100', 'Gıda', 'Food', 'Comida');
 INSERT INTO TblMobilBultenKullTanim (id, KullNo, LoginName, Sifre, KullAdi, KullSoyadi, KullMailAdresi, KullGrupNo, Admin, UyeNo) VALUES
   (1, 'K1', 'ali', 'gizli', 'Ali', 'Veli', 'ali@example.org', '1', 'True', '1001'),
-  (2, 'K2', 'ayse', 'eski', 'Ayşe', 'Kaya', 'ayse@example.org', '1', 'False', '1002');
+  (2, 'K2', 'ayse', 'eski', 'Ayşe', 'Kaya', 'ayse@example.org', '1', 'False', '1002'),
+  (3, 'K3', 'deniz', 'parola', 'Deniz', 'Ak', 'deniz@example.org', '1', 'False', '1004');
 INSERT INTO TAHAKKUK_2005 (TAHAKKUKNO, YIL, SICILNO, TAHAKKUKTARIH, TAHAKKUKTUTAR, ACIKLAMA, GECIKME, SEC, ODEME, OD) VALUES
   (1, 2025, 1001, '01.01.2025', 100, 'Aidat 2025', 0, 0, 100, 1),
   (2, 2026, 1001, '01.01.2026', 120, 'Aidat 2026', 5.555, 0, 0, 0),
