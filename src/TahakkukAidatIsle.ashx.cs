@@ -38,7 +38,7 @@ namespace WebService2
 
                     sqlSorgu = " update TAHAKKUK_2005 set OD=1, ODEMETARIH=getdate(),REFNO=@REFNO WHERE (OD = 0) AND (TAHAKKUKNO = @TAHAKKUKNO)  ";
                     sqlSorgu2 = " INSERT INTO TAHAKKUK_LOG (TAHAKKUKNO, SICILNO, TAHAKKUKTUTAR, GECIKME, ODEMETARIH, ACIKLAMA, FISNO) VALUES  ";
-                    sqlSorgu2 = sqlSorgu2 + "    (@TAHAKKUKNO,@SICILNO,@ODEMETUTARI,@GECIKME,'" + DateTime.Now.ToString() + "','POS ODEME',@REFNO) ";
+                    sqlSorgu2 = sqlSorgu2 + "    (@TAHAKKUKNO,@SICILNO,@ODEMETUTARI,@GECIKME,'" + DateTime.Now.ToString("s") + "','POS ODEME',@REFNO) ";
 
 
                     DataTable dt = new DataTable();
@@ -47,17 +47,22 @@ namespace WebService2
 
                     DataRow dr;
                     dr = dt.NewRow();
+                    SqlTransaction tr = null;
                     try
                     {
-
+                        con5.Open();
+                        tr = con5.BeginTransaction();
 
                         SqlDataAdapter da = new SqlDataAdapter(sqlSorgu, con5);
+                        da.SelectCommand.Transaction = tr;
                         da.SelectCommand.Parameters.AddWithValue("@REFNO", REFNO);
                         da.SelectCommand.Parameters.AddWithValue("@TAHAKKUKNO", TAHAKUKNO);
                         DataSet ds = new DataSet();
-                        da.Fill(ds);
+                        if (da.SelectCommand.ExecuteNonQuery() == 0) // tahakkuk yok ya da zaten ödenmiş
+                            throw new Exception("Bilgilerinizi Kontrol ediniz.");
 
                         SqlDataAdapter da2 = new SqlDataAdapter(sqlSorgu2, con5);
+                        da2.SelectCommand.Transaction = tr;
                         da2.SelectCommand.Parameters.AddWithValue("@TAHAKKUKNO", TAHAKUKNO);
                         da2.SelectCommand.Parameters.AddWithValue("@SICILNO", UYENO ?? "");
                         da2.SelectCommand.Parameters.AddWithValue("@ODEMETUTARI", ODEMETUTARI ?? "");
@@ -65,6 +70,7 @@ namespace WebService2
                         da2.SelectCommand.Parameters.AddWithValue("@REFNO", REFNO);
                         DataSet ds2 = new DataSet();
                         da2.Fill(ds2);
+                        tr.Commit();
 
                         dr["Durum"] = "Başarıyla oluşturuldu.";
 
@@ -73,11 +79,13 @@ namespace WebService2
                     }
                     catch (Exception ex)
                     {
-
+                        if (tr != null)
+                            tr.Rollback();
                         dr["Durum"] = ex.Message;
                         dt.Rows.Add(dr);
                         context.Response.StatusCode = 400;
                     }
+                    con5.Close();
 
                     DataTable dtReturn = dt;
                     dtReturn.TableName = "Durum";

@@ -52,6 +52,8 @@ public class KullaniciTests
         Assert.Equal("", Service.Get("TahakkukAidatIsle.ashx?TUR=UYE&KOD=yanlis&UYENO=1002&TAHAKKUKNO=3&ODEMETUTARI=120&GECIKMETUTARI=0&REFNO=X").Body);
         var (status, body) = Service.Get("TahakkukAidatIsle.ashx?TUR=UYE&KOD=%3Caccess-code%3E&UYENO=1002&TAHAKKUKNO=3&ODEMETUTARI=120&REFNO=POS42");
         Assert.Equal((200, "Başarıyla oluşturuldu."), (status, Service.Rows(body)[0]["Durum"]));
+        (status, body) = Service.Get("TahakkukAidatIsle.ashx?TUR=UYE&KOD=%3Caccess-code%3E&UYENO=1002&TAHAKKUKNO=3&ODEMETUTARI=120&REFNO=POS43");
+        Assert.Equal((400, "Bilgilerinizi Kontrol ediniz."), (status, Service.Rows(body)[0]["Durum"]));
 
         var due = Service.Rows(Service.Get("TahakkukSorgula.ashx?UYENO=1002").Body).Single();
         Assert.Equal("1", due["OD"]);
@@ -60,5 +62,12 @@ public class KullaniciTests
         Assert.Equal("1002|120|0|POS42", Service.Stored("SELECT string_agg(sicilno || '|' || tahakkuktutar || '|' || gecikme || '|' || fisno, ',') FROM borsa.tahakkuk_log WHERE tahakkukno = 3 AND aciklama = 'POS ODEME'"));
 
         Assert.Equal("Sorgu Boş", Service.Rows(Service.Get("TahakkukAidatIsle.ashx").Body)[0]["Durum"]);
+    }
+
+    [Fact]
+    public void TahakkukAidatIsleLeavesTheDueUnpaidWhenTheLogFails()
+    {
+        Assert.Equal(400, Service.Get("TahakkukAidatIsle.ashx?TUR=UYE&KOD=%3Caccess-code%3E&UYENO=1001&TAHAKKUKNO=2&ODEMETUTARI=abc&REFNO=POS44").Status);
+        Assert.Equal("0|", Service.Stored("SELECT od || '|' || coalesce(refno, '') FROM borsa.tahakkuk_2005 WHERE tahakkukno = 2"));
     }
 }

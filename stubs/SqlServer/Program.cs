@@ -91,6 +91,7 @@ class Session : IDisposable
 
     readonly NpgsqlConnection pg = new NpgsqlConnection(Program.PgConn);
     string schema;
+    bool transaction;
 
     public Session(string db)
     {
@@ -118,6 +119,13 @@ class Session : IDisposable
     {
         using var cmd = Command(sql, args);
         return cmd.ExecuteNonQuery();
+    }
+
+    /// <summary>Begins (request 5), commits (7) or rolls back (8) the connection's transaction.</summary>
+    public void Transaction(int request)
+    {
+        Exec(request == 5 ? "BEGIN" : request == 7 ? "COMMIT" : "ROLLBACK");
+        transaction = request == 5;
     }
 
     static List<string> Tokens(string sql)
@@ -336,7 +344,10 @@ class Session : IDisposable
         if (limit != null) sql = sql.TrimEnd().TrimEnd(';') + "\nLIMIT " + limit;
         var spelling = Spelling(tsql);
         var results = new List<Result>();
+        bool done = false;
     retry:
+        // in a transaction a failed statement undoes only itself, as in SQL Server
+        if (transaction) Exec("SAVEPOINT tsql");
         try
         {
             using var cmd = Command(sql);
@@ -362,6 +373,7 @@ class Session : IDisposable
                 } while (r.NextResult());
                 if (results.Count == 0) results.Add(new Result { Count = Math.Max(r.RecordsAffected, 0) });
             }
+            done = true;
         }
         catch (PostgresException e) when (e.SqlState == "42P07")
         {
@@ -375,6 +387,10 @@ class Session : IDisposable
             sql = sql.Remove(e.Position - 1, 2).Insert(e.Position - 1, e.SqlState == "22007" ? "'1900-01-01'" : "'0'");
             results.Clear();
             goto retry;
+        }
+        finally
+        {
+            if (transaction) Exec(done ? "RELEASE SAVEPOINT tsql" : "ROLLBACK TO SAVEPOINT tsql");
         }
         if (Regex.IsMatch(tsql, @"^\s*CREATE\s", RegexOptions.IgnoreCase)) Spellings(tsql);
         foreach (var res in results.Where(x => x.Names != null))
@@ -488,6 +504,7 @@ static class Tds
                     Results(w, () => session.Run(sql, null), false);
                 }
                 else if (type == 0x03) Rpc(w, session, msg);
+                else if (type == 0x0E) Transaction(w, session, msg);
                 else Done(w, 0xFD, type == 0x06 ? 0x20 : 0, 0);
                 Send(stream, ((MemoryStream)w.BaseStream).ToArray(), size);
             }
@@ -536,12 +553,23 @@ static class Tds
         Done(w, 0xFD, 0, 0);
     }
 
-    static void Done(BinaryWriter w, byte token, int status, long count)
+    /// <summary>A DONE token; SqlClient counts the rows of a statement only where its command is not a SELECT (0xC1).</summary>
+    static void Done(BinaryWriter w, byte token, int status, long count, ushort command = 0xC1)
     {
         w.Write(token);
         w.Write((ushort)status);
-        w.Write((ushort)0xC1);
+        w.Write(command);
         w.Write(count);
+    }
+
+    /// <summary>A transaction manager request: begin, commit or rollback, answered with the ENVCHANGE that SqlClient waits for.</summary>
+    static void Transaction(BinaryWriter w, Session session, byte[] msg)
+    {
+        int request = BitConverter.ToUInt16(msg, BitConverter.ToInt32(msg, 0));
+        session.Transaction(request);
+        byte[] id = { 8, 1, 0, 0, 0, 0, 0, 0, 0 }, none = { 0 };
+        Token(w, 0xE3, t => { t.Write((byte)(request == 5 ? 8 : request == 7 ? 9 : 10)); t.Write(request == 5 ? id : none); t.Write(request == 5 ? none : id); });
+        Done(w, 0xFD, 0, 0);
     }
 
     static void Rpc(BinaryWriter w, Session session, byte[] msg)
@@ -599,7 +627,7 @@ static class Tds
             foreach (var res in run())
             {
                 if (res.Names != null) Rows(w, res);
-                Done(w, rpc ? (byte)0xFF : (byte)0xFD, 0x11, res.Count);
+                Done(w, rpc ? (byte)0xFF : (byte)0xFD, 0x11, res.Count, res.Names != null ? (ushort)0xC1 : (ushort)0xC5);
             }
             if (rpc)
             {
