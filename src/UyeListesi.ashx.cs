@@ -66,7 +66,7 @@ namespace WebService2
             Sql = "";
             string PWhereString;
             PWhereString = " 1=1  ";
-            if ((!string.IsNullOrEmpty(TUMU))||(TUMU=="TRUE")){ PWhereString=PWhereString+ "  " ;}
+            if ((!string.IsNullOrEmpty(TUMU))&&(TUMU=="TRUE")){ PWhereString=PWhereString+ "  " ;}
             else { PWhereString = PWhereString + " and (KAPANISTARIH IS NULL) "; }
             if (!string.IsNullOrEmpty(ASKI)) {
                 if (ASKI == "TRUE") { PWhereString = PWhereString + "  AND (ASKI = 1) "; }

@@ -20,7 +20,8 @@ public class UyeTests
     public void UyeListesiFiltersOpenSuspendedExportingAndImportingMembers()
     {
         Assert.Equal(new[] { "1001", "1002", "1004" }, Column("UyeListesi.ashx", "SICILNO"));
-        Assert.Equal(new[] { "1001", "1002", "1003", "1004" }, Column("UyeListesi.ashx?TUMU=1", "SICILNO"));
+        Assert.Equal(new[] { "1001", "1002", "1003", "1004" }, Column("UyeListesi.ashx?TUMU=TRUE", "SICILNO"));
+        Assert.Equal(new[] { "1001", "1002", "1004" }, Column("UyeListesi.ashx?TUMU=FALSE", "SICILNO"));
         Assert.Equal(new[] { "1002" }, Column("UyeListesi.ashx?ASKI=TRUE", "SICILNO"));
         Assert.Equal(new[] { "1001", "1004" }, Column("UyeListesi.ashx?ASKI=FALSE", "SICILNO"));
         Assert.Equal(new[] { "1001" }, Column("UyeListesi.ashx?IHRACAT=TRUE", "SICILNO"));
