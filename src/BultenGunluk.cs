@@ -59,7 +59,7 @@ namespace WebService2
                         endDate = strYil + "-" + 12 + "-" + DateTime.DaysInMonth(DateTime.Now.Year, Convert.ToInt32(12)).ToString();
                     }
                 }
-                else
+                else if (String.IsNullOrEmpty(strAy))
                 {
                     startDate = DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString() + "-" + DateTime.Now.Day.ToString();
                     endDate = DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString() + "-" + DateTime.Now.Day.ToString();

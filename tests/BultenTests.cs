@@ -57,6 +57,7 @@ public class BultenTests
         Assert.Equal(new[] { "Ekmeklik Buğday", "9", "2000", "SERBEST", "1" }, new[] { day["UrunAdi"], day["OrtFiyat"], day["Miktar"], day["Satis"], day["id"] });
         Assert.Equal(new[] { "Arpa", "Ekmeklik Buğday" }, Rows("BultenGunluk.ashx?TARIH=15.06.2019&HAFTA=1").Select(r => r["UrunAdi"]));
         Assert.Equal(new[] { "Arpa", "Ekmeklik Buğday" }, Rows("BultenGunluk.ashx?YIL=2019&AY=6").Select(r => r["UrunAdi"]));
+        Assert.Equal(new[] { "4" }, Rows("BultenGunluk.ashx?AY=1").Select(r => r["id"]));
     }
 
     [Fact]

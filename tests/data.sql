@@ -12,7 +12,8 @@ GO
 INSERT INTO R_Bulten (id, TescilTarihi, UrunEnUstGrubu, UrunGrubu, UrunKodu, UrunAdi, Birim, TopMiktar, MinFiyat, AvgFiyat, MaxFiyat, IslemSayisi, SatisSekliKodu) VALUES
   (1, '18.05.2026', 'Hububat', 'Buğday', '101', 'Ekmeklik Buğday', 'KG', 4000, 10, 11.5, 12, 2, '1'),
   (2, '18.05.2026', 'Hububat', 'Arpa', '201', 'Arpa', 'KG', 500, 8, 8, 8, 1, '1'),
-  (3, '20.06.2026', 'Hububat', 'Buğday', '101', 'Ekmeklik Buğday', 'KG', 100, 9, 9, 9, 1, '1');
+  (3, '20.06.2026', 'Hububat', 'Buğday', '101', 'Ekmeklik Buğday', 'KG', 100, 9, 9, 9, 1, '1'),
+  (4, CONVERT(DATETIME, '01.01.' + CONVERT(varchar(4), YEAR(GETDATE())), 103), 'Hububat', 'Arpa', '201', 'Arpa', 'KG', 50, 8, 8, 8, 1, '1');
 GO
 USE BORSA
 GO
