@@ -103,7 +103,7 @@ namespace WebService2
                     return "@k" + (parametreler.Count - 1);
                 }
                 if (m.Groups[2].Success)
-                    return Regex.IsMatch(m.Value, "^(and|or|not|in|like|between|is|null)$", RegexOptions.IgnoreCase) ? m.Value : "[" + m.Value + "]";
+                    return Regex.IsMatch(m.Value, "^(and|or|not|in|like|between|is|null)$", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant) ? m.Value : "[" + m.Value + "]";
                 if (m.Groups[3].Success)
                     return m.Value;
                 flgHata = true;
