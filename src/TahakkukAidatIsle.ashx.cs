@@ -57,7 +57,6 @@ namespace WebService2
                         da.SelectCommand.Transaction = tr;
                         da.SelectCommand.Parameters.AddWithValue("@REFNO", REFNO);
                         da.SelectCommand.Parameters.AddWithValue("@TAHAKKUKNO", TAHAKUKNO);
-                        DataSet ds = new DataSet();
                         if (da.SelectCommand.ExecuteNonQuery() == 0) // tahakkuk yok ya da zaten ödenmiş
                             throw new Exception("Bilgilerinizi Kontrol ediniz.");
 
