@@ -13,15 +13,7 @@ namespace WebService2
             string setup = context.Request.QueryString["SETUP"];
             string Sorgu = "";
 
-            string SETUP="";
-            if (string.IsNullOrEmpty(setup))
-                SETUP = "";
-            else
-            {
-                SETUP = setup;
-            }
-
-            if (SETUP == "1")
+            if (setup == "1")
             {
                 SqlConnection con = new SqlConnection("Server=" + WebService2.Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + WebService2.Properties.Settings.Default.TelvenorLogin);
                 
@@ -53,7 +45,7 @@ namespace WebService2
             }
 
 
-            else if(SETUP == "2")
+            else if(setup == "2")
             { 
                 SqlConnection con = new SqlConnection("Server=" + WebService2.Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + WebService2.Properties.Settings.Default.TelvenorLogin);
                 
@@ -84,7 +76,7 @@ namespace WebService2
             }
 
 
-            else if (SETUP == "3")
+            else if (setup == "3")
             {
                 SqlConnection con = new SqlConnection("Server=" + WebService2.Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + WebService2.Properties.Settings.Default.TelvenorLogin);
                 

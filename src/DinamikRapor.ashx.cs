@@ -133,17 +133,16 @@ namespace WebService2
                          try
                          {
                             DataTable dt = connect.GetDataTable(Sorgu, parametreler.ToArray());
-                            DataTable dt2 = dt;
 
-                            dt2.TableName = sorgu;
+                            dt.TableName = sorgu;
                             
-                                  foreach (DataColumn dr in dt2.Columns)
+                                  foreach (DataColumn dr in dt.Columns)
                                   {
                                         columnName = columnName + dr.ColumnName.ToString() + ",";
                                   }
 
                                 columnName = columnName.Substring(0, columnName.Length - 1);
-                                context.Response.Write(Genel.DataTableToJSon("0", dt2, columnName));
+                                context.Response.Write(Genel.DataTableToJSon("0", dt, columnName));
 
                          }
 

@@ -98,10 +98,9 @@ namespace WebService2
                     context.Response.StatusCode = 400;
                 }
 
-                DataTable dtReturn = dt;
-                dtReturn.TableName = "Durum";
+                dt.TableName = "Durum";
 
-                context.Response.Write(Genel.DataTableToJSon("0", dtReturn, "Durum,KullNo,KullAdi,KullSoyadi,UyeNo,Admin"));
+                context.Response.Write(Genel.DataTableToJSon("0", dt, "Durum,KullNo,KullAdi,KullSoyadi,UyeNo,Admin"));
             }
             else
             {
@@ -123,10 +122,9 @@ namespace WebService2
                 dr["Admin"] = "";
                 dt.Rows.Add(dr);
 
-                DataTable dtReturn = dt;
-                dtReturn.TableName = "Durum";
+                dt.TableName = "Durum";
 
-                context.Response.Write(Genel.DataTableToJSon("0", dtReturn, "Durum,KullNo,KullAdi,KullSoyadi,Admin"));
+                context.Response.Write(Genel.DataTableToJSon("0", dt, "Durum,KullNo,KullAdi,KullSoyadi,Admin"));
                 context.Response.StatusCode = 400;
 
             }

@@ -23,14 +23,8 @@ namespace WebService2
 
             string sqlSorgu = "";
             string sqlSorgu2 = "";
-            string strWHERE = "";
-            if (string.IsNullOrEmpty(TUR))
-            {
-                strWHERE = "";
-            }
-            else { strWHERE = TUR; }
 
-            if (strWHERE == "UYE")
+            if (TUR == "UYE")
             { //aidat uye 
                 if (KOD == "<access-code>")
                 {
@@ -86,19 +80,18 @@ namespace WebService2
                     }
                     con5.Close();
 
-                    DataTable dtReturn = dt;
-                    dtReturn.TableName = "Durum";
+                    dt.TableName = "Durum";
 
-                    context.Response.Write(Genel.DataTableToJSon("0", dtReturn, "Durum"));
+                    context.Response.Write(Genel.DataTableToJSon("0", dt, "Durum"));
                 }
 
 
             }
-            else if (strWHERE == "2")
+            else if (TUR == "2")
             {//aidat uye özel
 
             }
-            else if (strWHERE == "3")
+            else if (TUR == "3")
             {//temsil uye
 
             }
@@ -113,10 +106,9 @@ namespace WebService2
                 dr["Durum"] = "Sorgu Boş";
 
                 dt.Rows.Add(dr);
-                DataTable dtReturn = dt;
-                dtReturn.TableName = "Durum";
+                dt.TableName = "Durum";
 
-                context.Response.Write(Genel.DataTableToJSon("0", dtReturn, "Durum"));
+                context.Response.Write(Genel.DataTableToJSon("0", dt, "Durum"));
 
             }
         }

@@ -193,10 +193,9 @@ namespace WebService2
                     context.Response.StatusCode = 400;
                 }
 
-                DataTable dtReturn = dt;
 
-                dtReturn.TableName = "Durum";
-                context.Response.Write(Genel.DataTableToJSon("0", dtReturn, "Durum"));
+                dt.TableName = "Durum";
+                context.Response.Write(Genel.DataTableToJSon("0", dt, "Durum"));
             }
             else
             {
@@ -209,10 +208,9 @@ namespace WebService2
                 dr["Durum"] = "Sorgu Boş";
 
                 dt.Rows.Add(dr);
-                DataTable dtReturn = dt;
-                dtReturn.TableName = "Durum";
+                dt.TableName = "Durum";
 
-                context.Response.Write(Genel.DataTableToJSon("0", dtReturn, "Durum"));
+                context.Response.Write(Genel.DataTableToJSon("0", dt, "Durum"));
                 context.Response.StatusCode = 400;
 
             }

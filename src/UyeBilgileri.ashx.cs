@@ -149,9 +149,8 @@ namespace WebService2
                  dr["YETKILIADI"] = "";
 
                  dt1.Rows.Add(dr);
-                 DataTable Tablo1 = dt1;
-                 Tablo1.TableName = "UyeBilgileri";
-                 context.Response.Write(Genel.DataTableToJSon("0", Tablo1, "SICILNO,UNVAN,ADRES,TEL1" +
+                 dt1.TableName = "UyeBilgileri";
+                 context.Response.Write(Genel.DataTableToJSon("0", dt1, "SICILNO,UNVAN,ADRES,TEL1" +
                              ",FAX1,GSM1,TICSICNO,VNO,VERGI,YETKILIADI"));
                  
                  context.Response.StatusCode = 400;

@@ -171,9 +171,8 @@ namespace WebService2
           
 
                  dt1.Rows.Add(dr);
-                 DataTable Tablo1 = dt1;
-                 Tablo1.TableName = "UyeIslemHacmi";
-                 context.Response.Write(Genel.DataTableToJSon("0", Tablo1, "UYENO,T,S,G,D,M,GIRDI,CIKTI,ESASBRM,MALADI,USTGRUP,ANAGRUP"));
+                 dt1.TableName = "UyeIslemHacmi";
+                 context.Response.Write(Genel.DataTableToJSon("0", dt1, "UYENO,T,S,G,D,M,GIRDI,CIKTI,ESASBRM,MALADI,USTGRUP,ANAGRUP"));
 
                  context.Response.StatusCode = 400;
              }

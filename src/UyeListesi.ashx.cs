@@ -155,9 +155,8 @@ namespace WebService2
 
 
                 dt1.Rows.Add(dr);
-                DataTable Tablo1 = dt1;
-                Tablo1.TableName = "UyeListesi";
-                context.Response.Write(Genel.DataTableToJSon("0", Tablo1, "SICILNO,UNVAN,UYEDURUM" +
+                dt1.TableName = "UyeListesi";
+                context.Response.Write(Genel.DataTableToJSon("0", dt1, "SICILNO,UNVAN,UYEDURUM" +
                             ",MESLEK,il,ilce,Aciklama,Aciklama_Eng,Aciklama_Isp"));
 
                 context.Response.StatusCode = 400;
