@@ -24,7 +24,7 @@ namespace WebService2
             {
                 strTarih = DateTime.Parse(strTarih).ToString();
             }
-            String conBultenImage = "Server=" + WebService2.Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + WebService2.Properties.Settings.Default.BultenLogin;
+            String conBultenImage = "Server=" + WebService2.Properties.Settings.Default.ServerIP + ";Database=BORSA;" + WebService2.Properties.Settings.Default.BultenLogin;
             SqlConnection thisConnection = new SqlConnection(conBultenImage);
 
 

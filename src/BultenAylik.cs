@@ -25,7 +25,7 @@ namespace WebService2
                 if (String.IsNullOrEmpty(strAy))
                     strAy = DateTime.Now.Month.ToString();
 
-                string conString = "Server=" + WebService2.Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + WebService2.Properties.Settings.Default.BultenLogin;
+                string conString = "Server=" + WebService2.Properties.Settings.Default.ServerIP + ";Database=BORSA;" + WebService2.Properties.Settings.Default.BultenLogin;
                 SqlConnection thisConnection = new SqlConnection(conString);
 
 

@@ -56,7 +56,7 @@ namespace WebService2
                     else
                     {
                         startDate = strYil + "-01-01";
-                        endDate = strYil + "-" + 12 + "-" + DateTime.DaysInMonth(DateTime.Now.Year, Convert.ToInt32(12)).ToString();
+                        endDate = strYil + "-" + 12 + "-" + DateTime.DaysInMonth(DateTime.Now.Year, 12).ToString();
                     }
                 }
                 else if (String.IsNullOrEmpty(strAy))
@@ -91,7 +91,7 @@ namespace WebService2
             else
             {
                 DataTable dtBulten = new DataTable();
-                using (SqlConnection connection = new SqlConnection("Server=" + WebService2.Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + WebService2.Properties.Settings.Default.SaLogin))
+                using (SqlConnection connection = new SqlConnection("Server=" + WebService2.Properties.Settings.Default.ServerIP + ";Database=BORSA;" + WebService2.Properties.Settings.Default.SaLogin))
                 using (SqlCommand cmd = new SqlCommand("SP_Bulten", connection))
                 using (SqlDataAdapter dap = new SqlDataAdapter(cmd))
                 {

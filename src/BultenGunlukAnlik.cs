@@ -25,7 +25,7 @@ namespace WebService2
             {
                 strYil = DateTime.Parse(strTarih).Year.ToString();
             }
-            String strConnBulten = "Server=" + WebService2.Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + WebService2.Properties.Settings.Default.BultenLogin;
+            String strConnBulten = "Server=" + WebService2.Properties.Settings.Default.ServerIP + ";Database=BORSA;" + WebService2.Properties.Settings.Default.BultenLogin;
             SqlConnection thisConnection = new SqlConnection(strConnBulten);
 
 

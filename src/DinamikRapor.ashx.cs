@@ -138,7 +138,7 @@ namespace WebService2
                             
                                   foreach (DataColumn dr in dt.Columns)
                                   {
-                                        columnName = columnName + dr.ColumnName.ToString() + ",";
+                                        columnName = columnName + dr.ColumnName + ",";
                                   }
 
                                 columnName = columnName.Substring(0, columnName.Length - 1);

@@ -55,20 +55,20 @@ namespace WebService2
                         JsonString.Append("{ ");
                     for (int j = 0; j < dt.Columns.Count; j++)
                     {
-                        if (allowCols == null || _allowCols.IndexOf(dt.Columns[j].ColumnName.ToString()) > -1)
+                        if (allowCols == null || _allowCols.IndexOf(dt.Columns[j].ColumnName) > -1)
                         {
                             if (j < dt.Columns.Count - 1)
                             {
 
                                 if (type == "0")
-                                    JsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString()) + "\",");
+                                    JsonString.Append("\"" + dt.Columns[j].ColumnName + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString()) + "\",");
                                 else
                                     JsonString.Append("{\"DATA\":\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString()) + "\"},");
                             }
                             else if (j == dt.Columns.Count - 1)
                             {
                                 if (type == "0")
-                                    JsonString.Append("\"" + dt.Columns[j].ColumnName.ToString() + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString()) + "\"");
+                                    JsonString.Append("\"" + dt.Columns[j].ColumnName + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString()) + "\"");
                                 else
                                     JsonString.Append("{\"DATA\":\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString()) + "\"}");
                             }
@@ -134,11 +134,11 @@ namespace WebService2
                     {
                         if (j < table.Columns.Count - 1)
                         {
-                            JsonString.Append("\"" + table.Columns[j].ColumnName.ToString() + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(table.Rows[i][j].ToString()) + "\",");
+                            JsonString.Append("\"" + table.Columns[j].ColumnName + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(table.Rows[i][j].ToString()) + "\",");
                         }
                         else if (j == table.Columns.Count - 1)
                         {
-                            JsonString.Append("\"" + table.Columns[j].ColumnName.ToString() + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(table.Rows[i][j].ToString()) + "\"");
+                            JsonString.Append("\"" + table.Columns[j].ColumnName + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(table.Rows[i][j].ToString()) + "\"");
                         }
                     }
 

@@ -29,7 +29,7 @@ namespace WebService2
 
             if (strWHERE != "")
             {
-                SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + Properties.Settings.Default.MobilLogin);
+                SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP + ";Database=BORSA;" + Properties.Settings.Default.MobilLogin);
 
                 sqlSorgu = " UPDATE  TblMobilBultenKullTanim set Sifre=@YeniSifre ";
                 sqlSorgu = sqlSorgu + " where ";

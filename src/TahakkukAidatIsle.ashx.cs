@@ -28,7 +28,7 @@ namespace WebService2
             { //aidat uye 
                 if (KOD == "<access-code>")
                 {
-                    SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + Properties.Settings.Default.MobilLogin);
+                    SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP + ";Database=BORSA;" + Properties.Settings.Default.MobilLogin);
 
                     sqlSorgu = " update TAHAKKUK_2005 set OD=1, ODEMETARIH=getdate(),REFNO=@REFNO WHERE (OD = 0) AND (TAHAKKUKNO = @TAHAKKUKNO)  ";
                     sqlSorgu2 = " INSERT INTO TAHAKKUK_LOG (TAHAKKUKNO, SICILNO, TAHAKKUKTUTAR, GECIKME, ODEMETARIH, ACIKLAMA, FISNO) VALUES  ";

@@ -66,7 +66,7 @@ namespace WebService2
 
 
                     DataTable dt = new DataTable();
-                    using (SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + Properties.Settings.Default.SaLogin))
+                    using (SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP + ";Database=BORSA;" + Properties.Settings.Default.SaLogin))
                     {
                         using (SqlCommand cmd = new SqlCommand("SP_TescilTarihli", con5)) // Stored Procedure
                         {

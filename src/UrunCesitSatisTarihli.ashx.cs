@@ -51,11 +51,11 @@ namespace WebService2
             string DIL = context.Request.QueryString["Dil"] == null ? "1" : context.Request.QueryString["Dil"];
 
 
-            SqlConnection SQLBultenContext_BORSA = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + Properties.Settings.Default.SaLogin);
+            SqlConnection SQLBultenContext_BORSA = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP + ";Database=BORSA;" + Properties.Settings.Default.SaLogin);
 
 
             DataTable dt = new DataTable();
-            using (SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + Properties.Settings.Default.SaLogin))
+            using (SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP + ";Database=BORSA;" + Properties.Settings.Default.SaLogin))
             {
                 using (SqlCommand cmd = new SqlCommand("SP_UrunCesitSatisTarihli", con5)) // Stored Procedure
                 {

@@ -36,7 +36,7 @@ namespace WebService2
 
             if (strWHERE != "")
             {
-                SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + Properties.Settings.Default.MobilLogin);
+                SqlConnection con5 = new SqlConnection("Server=" + Properties.Settings.Default.ServerIP + ";Database=BORSA;" + Properties.Settings.Default.MobilLogin);
 
 
                 if (!string.IsNullOrEmpty(Adres))

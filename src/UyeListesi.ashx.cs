@@ -87,7 +87,7 @@ namespace WebService2
             {
 
                 string SQLstring;
-                SQLstring = "Server=" + Properties.Settings.Default.ServerIP.ToString() + ";Database=BORSA;" + Properties.Settings.Default.UyeLogin;
+                SQLstring = "Server=" + Properties.Settings.Default.ServerIP + ";Database=BORSA;" + Properties.Settings.Default.UyeLogin;
 
                 SqlConnection Baglan = new SqlConnection(SQLstring);
 
