@@ -111,7 +111,7 @@ namespace WebService2
             public String AY { get; set; }
             public String Tarih { get; set; }
 
-            public CsbultenAnlik(string ANAGRUP, string ANAGRUP_ENG, string ANAGRUP_ISP, string ALTGRUP, string ALTGRUP_ENG, string ALTGRUP_ISP, string MAL, string MAL_ENG, string MAL_ISP, string MALKOD, string ANAKOD, string ALTKOD, string ESASBRM, string YARDBRM, string MINFIYAT, string MAXFIYAT, string ORTFIYAT, string MIKTAR, string ILKMIKTAR, string TUTAR)
+            public CsbultenAnlik(string ANAGRUP, string ANAGRUP_ENG, string ANAGRUP_ISP, string ALTGRUP, string ALTGRUP_ENG, string ALTGRUP_ISP, string MAL, string MAL_ENG, string MAL_ISP, string KOD, string ANAKOD, string ALTKOD, string ESASBRM, string YARDBRM, string MINFIYAT, string MAXFIYAT, string ORTFIYAT, string MIKTAR, string ILKMIKTAR, string TUTAR)
             {
                 this.ANAGRUP = ANAGRUP;
                 this.ANAGRUP_ENG = ANAGRUP_ENG;
@@ -122,7 +122,7 @@ namespace WebService2
                 this.MAL = MAL;
                 this.MAL_ENG = MAL_ENG;
                 this.MAL_ISP = MAL_ISP;
-                this.KOD = MALKOD;
+                this.KOD = KOD;
                 this.ANAKOD = ANAKOD;
                 this.ALTKOD = ALTKOD;
                 this.ESASBRM = ESASBRM;

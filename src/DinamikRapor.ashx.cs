@@ -136,9 +136,9 @@ namespace WebService2
 
                             dt.TableName = sorgu;
                             
-                                  foreach (DataColumn dr in dt.Columns)
+                                  foreach (DataColumn dc in dt.Columns)
                                   {
-                                        columnName = columnName + dr.ColumnName + ",";
+                                        columnName = columnName + dc.ColumnName + ",";
                                   }
 
                                 columnName = columnName.Substring(0, columnName.Length - 1);

@@ -15,7 +15,7 @@ namespace WebService2
         {
             string TUR = context.Request.QueryString["TUR"];
             string UYENO = context.Request.QueryString["UYENO"];
-            string TAHAKUKNO = context.Request.QueryString["TAHAKKUKNO"];
+            string TAHAKKUKNO = context.Request.QueryString["TAHAKKUKNO"];
             string ODEMETUTARI = context.Request.QueryString["ODEMETUTARI"];
             string GECIKMELIODEMETUTARI = context.Request.QueryString["GECIKMETUTARI"];
             string REFNO = context.Request.QueryString["REFNO"];
@@ -50,13 +50,13 @@ namespace WebService2
                         SqlDataAdapter da = new SqlDataAdapter(sqlSorgu, con5);
                         da.SelectCommand.Transaction = tr;
                         da.SelectCommand.Parameters.AddWithValue("@REFNO", REFNO);
-                        da.SelectCommand.Parameters.AddWithValue("@TAHAKKUKNO", TAHAKUKNO);
+                        da.SelectCommand.Parameters.AddWithValue("@TAHAKKUKNO", TAHAKKUKNO);
                         if (da.SelectCommand.ExecuteNonQuery() == 0) // tahakkuk yok ya da zaten ödenmiş
                             throw new Exception("Bilgilerinizi Kontrol ediniz.");
 
                         SqlDataAdapter da2 = new SqlDataAdapter(sqlSorgu2, con5);
                         da2.SelectCommand.Transaction = tr;
-                        da2.SelectCommand.Parameters.AddWithValue("@TAHAKKUKNO", TAHAKUKNO);
+                        da2.SelectCommand.Parameters.AddWithValue("@TAHAKKUKNO", TAHAKKUKNO);
                         da2.SelectCommand.Parameters.AddWithValue("@SICILNO", UYENO ?? "");
                         da2.SelectCommand.Parameters.AddWithValue("@ODEMETUTARI", ODEMETUTARI ?? "");
                         da2.SelectCommand.Parameters.AddWithValue("@GECIKME", GECIKMELIODEMETUTARI ?? "");
