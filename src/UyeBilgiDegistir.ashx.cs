@@ -86,7 +86,7 @@ namespace WebService2
                 dt.Columns.Add("Durum");
 
                 DataRow dr;
-                dr = dt.NewRow(); ;
+                dr = dt.NewRow();
                 try
                 {
                     // Üyenin bilgilerini yalnızca o üyeye bağlı mobil kullanıcı değiştirebilir.
