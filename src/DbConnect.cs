@@ -31,14 +31,7 @@ namespace WebService2
                 SqlDataAdapter da = new SqlDataAdapter(sqlKomut, baglanti);
                 da.SelectCommand.Parameters.AddRange(parametreler);
                 DataTable dt = new DataTable();
-                try
-                {
-                    da.Fill(dt);
-                }
-                catch (SqlException sqlEx)
-                {
-                    throw;
-                }
+                da.Fill(dt);
                 da.Dispose();
                 baglanti.Close();
                 baglanti.Dispose();
